@@ -1,0 +1,80 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+// The tests share the stand-in's one static world, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh, empty world and builds what it needs the way a scene would.
+/// </summary>
+public abstract class SceneTest
+{
+    protected const int GroundLayer = 6, EnemyLayer = 7, PlatformLayer = 8, WallLayer = 9;
+
+    protected SceneTest() { Host.Reset(); }
+
+    protected static InputAction.CallbackContext Performed(float x = 0f, float y = 0f) =>
+        new InputAction.CallbackContext(InputActionPhase.Performed, new Vector2(x, y));
+
+    protected static InputAction.CallbackContext Canceled() => new InputAction.CallbackContext(InputActionPhase.Canceled);
+
+    protected static GameObject Box(string name, float x, float y, float width = 1f, float height = 1f, int layer = 0, bool trigger = false)
+    {
+        var go = new GameObject(name) { layer = layer };
+        go.transform.position = new Vector3(x, y, 0f);
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(width, height);
+        box.isTrigger = trigger;
+        return go;
+    }
+
+    protected static GameObject Prefab(string name, float size = 0.2f)
+    {
+        GameObject prefab = Host.Prefab(name);
+        var box = prefab.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(size, size);
+        box.isTrigger = true;
+        prefab.AddComponent<Rigidbody2D>();
+        return prefab;
+    }
+
+    protected static GameObject Ground(float top = 0f, int layer = GroundLayer) => Box("Ground", 0f, top - 0.5f, 100f, 1f, layer);
+
+    /// <summary>A Player as shared/JOBS.md lists it, feet at its pivot, the wall check half a unit ahead.</summary>
+    protected static GameObject Player(float x = 0f, float y = 0f)
+    {
+        GameObject player = Box("Player", x, y, 1f, 2f);
+        player.tag = "Player";
+        player.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 1f);
+        var feet = new GameObject("GroundCheck");
+        feet.transform.SetParent(player.transform, false);
+        var front = new GameObject("WallCheck");
+        front.transform.SetParent(player.transform, false);
+        front.transform.localPosition = new Vector3(0.5f, 1f, 0f);
+        player.AddComponent<SpriteRenderer>();
+        var movement = player.AddComponent<PlayerMovement>();
+        movement.rb = player.AddComponent<Rigidbody2D>();
+        movement.animator = player.AddComponent<Animator>();
+        movement.groundCheckPos = feet.transform;
+        movement.wallCheckPos = front.transform;
+        movement.groundLayer = 1 << GroundLayer | 1 << PlatformLayer;
+        movement.platformLayer = 1 << PlatformLayer;
+        movement.wallLayer = 1 << WallLayer;
+        movement.smokeFX = player.AddComponent<ParticleSystem>();
+        var shooting = player.AddComponent<PlayerShooting>();
+        shooting.shotSound = new AudioClip("shot", 0.1f);
+        shooting.bulletPrefab = Prefab("Bullet");
+        shooting.bulletPrefab.AddComponent<Bullet>().collisionLayers = 1 << EnemyLayer;
+        player.AddComponent<PlayerHealth>().animator = movement.animator;
+        player.AddComponent<Collector>();
+        return player;
+    }
+
+    protected static Camera MainCamera()
+    {
+        var go = new GameObject("Main Camera") { tag = "MainCamera" };
+        go.transform.position = new Vector3(0f, 0f, -10f);
+        return go.AddComponent<Camera>();
+    }
+}
