@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -39,6 +40,10 @@ public abstract class SceneTest
         return prefab;
     }
 
+    /// <summary>Sets a private [SerializeField] field, as the Inspector would.</summary>
+    protected static void Inspector(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
     protected static GameObject Ground(float top = 0f, int layer = GroundLayer) => Box("Ground", 0f, top - 0.5f, 100f, 1f, layer);
 
     /// <summary>A Player as shared/JOBS.md lists it, feet at its pivot, the wall check half a unit ahead.</summary>
@@ -69,6 +74,41 @@ public abstract class SceneTest
         player.AddComponent<PlayerHealth>().animator = movement.animator;
         player.AddComponent<Collector>();
         return player;
+    }
+
+    static Transform Point(string name, float x, float y)
+    {
+        var point = new GameObject(name);
+        point.transform.position = new Vector3(x, y, 0f);
+        return point.transform;
+    }
+
+    /// <summary>A boss at the centre point (0, 5), sides at x = -8 and 8, top and bottom at y = 9 and 1.</summary>
+    protected static BossController Boss(Transform player)
+    {
+        GameObject boss = Box("Boss", 0f, 5f, 2f, 2f, EnemyLayer);
+        boss.AddComponent<SpriteRenderer>();
+        var thruster = new GameObject("Thruster");
+        thruster.transform.SetParent(boss.transform, false);
+        thruster.AddComponent<AudioSource>();
+        var ai = boss.AddComponent<BossController>();
+        ai.player = player;
+        ai.flight = new GameObject("Flight").AddComponent<ParticleSystem>();
+        ai.chargeParticleEffect = new GameObject("Charge").AddComponent<ParticleSystem>();
+        ai.dashParticleEffect = new GameObject("Dash").AddComponent<ParticleSystem>();
+        ai.damage1 = new GameObject("Damage1").AddComponent<ParticleSystem>();
+        ai.damage2 = new GameObject("Damage2").AddComponent<ParticleSystem>();
+        ai.damage3 = new GameObject("Damage3").AddComponent<ParticleSystem>();
+        ai.leftPoint = Point("Left", -8f, 5f);
+        ai.centerPoint = Point("Center", 0f, 5f);
+        ai.rightPoint = Point("Right", 8f, 5f);
+        ai.topPoint = Point("Top", 0f, 9f);
+        ai.bottomPoint = Point("Bottom", 0f, 1f);
+        ai.enemyBulletPrefab = Prefab("EnemyBullet");
+        ai.enemyBulletPrefab.AddComponent<EnemyBullet>();
+        ai.enemyMissilePrefab = Prefab("Missile");
+        ai.enemyMissilePrefab.AddComponent<EnemyMissile>();
+        return ai;
     }
 
     protected static Camera MainCamera()
