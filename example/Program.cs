@@ -7,10 +7,13 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-const int GroundLayer = 6, EnemyLayer = 7;
+const int GroundLayer = 6, EnemyLayer = 7, EnemyProjectileLayer = 10;
 var shotSound = new AudioClip("shot", 0.2f);
 FieldInfo droneHealthField = typeof(FlyingDrone).GetField("currentHealth", BindingFlags.Instance | BindingFlags.NonPublic);
 
+// The project's settings: enemy projectiles pass through enemies; the run is repeatable.
+Physics2D.IgnoreLayerCollision(EnemyProjectileLayer, EnemyLayer);
+UnityEngine.Random.InitState(7);
 SceneManager.Register("MainMenu", () => new GameObject("Menu").AddComponent<MainMenuManager>());
 SceneManager.Register("MainPhase", BuildMainPhase);
 SceneManager.LoadScene("MainMenu");
@@ -118,6 +121,7 @@ void BuildMainPhase()
     ai.player = player.transform;
     ai.floorLayer = 1 << GroundLayer;
     ai.enemyBulletPrefab = Box(Host.Prefab("EnemyBullet"), Vector3.zero, new Vector2(0.2f, 0.2f), true).gameObject;
+    ai.enemyBulletPrefab.layer = EnemyProjectileLayer;
     ai.enemyBulletPrefab.AddComponent<EnemyBullet>();
     GameObject healthItem = Box(Host.Prefab("HealthItem"), Vector3.zero, Vector2.one, true).gameObject;
     healthItem.AddComponent<HealthItem>();

@@ -106,10 +106,8 @@ public class FlyingDrone : MonoBehaviour, IDamageable
         // Cooldown timer for firing
         if (fireCooldownTimer > 0)
         {
-            // This runs once per AI tick but subtracts only one frame's deltaTime, so the cooldown
-            // drains far slower than fireCooldown seconds. At 60 fps with a 0.2 s interval, 0.5 s
-            // of cooldown takes about 6 s.
-            fireCooldownTimer -= Time.deltaTime;
+            // Runs once per AI tick, so it drains by the tick's interval.
+            fireCooldownTimer -= aiUpdateInterval;
         }
 
         // Desired position: usually the player's position, adjusted by slow float

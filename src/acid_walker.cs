@@ -128,10 +128,10 @@ public class acid_walker : MonoBehaviour, IDamageable
         // --- EXECUTION ---
         if (shouldJump && jumpCooldownTimer <= 0)
         {
-            // Impulse added to current velocity; jumpCooldownTimer is never set here, so the
-            // cooldown never holds back a jump.
+            // Impulse added to current velocity; the timer holds back the next jump for jumpCooldown.
             Vector2 leapDirection = new Vector2(direction * jumpHorizontalSpeed, jumpForce);
             rb.AddForce(leapDirection, ForceMode2D.Impulse);
+            jumpCooldownTimer = jumpCooldown;
         }
         else
         {

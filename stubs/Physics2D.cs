@@ -92,8 +92,11 @@ namespace UnityEngine
     {
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
         static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         static (Collider2D, Collider2D) Pair(Collider2D a, Collider2D b) => a.id < b.id ? (a, b) : (b, a);
+
+        static (int, int) Layers(int layer1, int layer2) => (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
 
         static List<Collider2D> Colliders() => Host.objects.Where(g => g.activeInHierarchy)
             .SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
@@ -107,6 +110,14 @@ namespace UnityEngine
         {
             touching.Clear();
             ignored.Clear();
+            ignoredLayers.Clear();
+        }
+
+        /// <summary>The layer collision matrix of the project's settings.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) ignoredLayers.Add(Layers(layer1, layer2));
+            else ignoredLayers.Remove(Layers(layer1, layer2));
         }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
@@ -163,7 +174,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || ignored.Contains(Pair(a, b))) continue;
+                    if (a.gameObject == b.gameObject || ignored.Contains(Pair(a, b)) ||
+                        ignoredLayers.Contains(Layers(a.gameObject.layer, b.gameObject.layer))) continue;
                     if (!Simulated(a) && !Simulated(b)) continue;
                     if (Overlap(a.Box(), b.Box())) now.Add(Pair(a, b));
                 }

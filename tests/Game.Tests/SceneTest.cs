@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 public abstract class SceneTest
 {
-    protected const int GroundLayer = 6, EnemyLayer = 7, PlatformLayer = 8, WallLayer = 9;
+    protected const int GroundLayer = 6, EnemyLayer = 7, PlatformLayer = 8, WallLayer = 9, ProjectileLayer = 10;
 
     protected SceneTest() { Host.Reset(); }
 
@@ -105,8 +105,10 @@ public abstract class SceneTest
         ai.topPoint = Point("Top", 0f, 9f);
         ai.bottomPoint = Point("Bottom", 0f, 1f);
         ai.enemyBulletPrefab = Prefab("EnemyBullet");
+        ai.enemyBulletPrefab.layer = ProjectileLayer;
         ai.enemyBulletPrefab.AddComponent<EnemyBullet>();
         ai.enemyMissilePrefab = Prefab("Missile");
+        ai.enemyMissilePrefab.layer = ProjectileLayer;
         ai.enemyMissilePrefab.AddComponent<EnemyMissile>();
         return ai;
     }
