@@ -18,7 +18,7 @@ namespace UnityEngine
         static float fixedTimeLeft;
         internal static string pendingScene;
 
-        public static int frameCount { get; private set; }
+        static int frameCount;
 
         /// <summary>Set by Application.Quit: the host's loop should end.</summary>
         public static bool quitRequested { get; internal set; }

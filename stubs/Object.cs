@@ -34,10 +34,8 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Host.ScheduleDestroy(obj, t);
 
-        public static T Instantiate<T>(T original) where T : Object => Host.Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Host.Clone(original, null, null, parent);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Host.Clone(original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Host.Clone(original, position, rotation, parent);
 
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
 
