@@ -169,6 +169,8 @@ namespace UnityEngine
             }
 
             List<Collider2D> colliders = Colliders();
+            var boxes = colliders.ConvertAll(c => c.Box());
+            var simulated = colliders.ConvertAll(c => c.attachedBody is Rigidbody2D rb && rb.simulated);
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
@@ -176,16 +178,14 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject || ignored.Contains(Pair(a, b)) ||
                         ignoredLayers.Contains(Layers(a.gameObject.layer, b.gameObject.layer))) continue;
-                    if (!Simulated(a) && !Simulated(b)) continue;
-                    if (Overlap(a.Box(), b.Box())) now.Add(Pair(a, b));
+                    if (!simulated[i] && !simulated[j]) continue;
+                    if (Overlap(boxes[i], boxes[j])) now.Add(Pair(a, b));
                 }
             foreach (var (a, b) in now.Where(p => !touching.Contains(p)).ToList()) Report(a, b, "Enter");
             foreach (var (a, b) in touching.Where(p => !now.Contains(p)).ToList())
                 if (a && b) Report(a, b, "Exit");
             touching = now;
         }
-
-        static bool Simulated(Collider2D c) => c.attachedBody is Rigidbody2D rb && rb.simulated;
 
         static void Report(Collider2D a, Collider2D b, string phase)
         {
