@@ -71,8 +71,8 @@ public class AssaultDrone : MonoBehaviour, IDamageable
 
     void HandlePlayerDeath()
     {
-        // Clearing isActive lets the drone wake again once the player is within 25 units.
         isActive = false;
+        player = null;
         // Stop the drone in its tracks
         if (rb != null) rb.linearVelocity = Vector2.zero;
         if (animator != null) animator.SetBool("isMoving", false);

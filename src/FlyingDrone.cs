@@ -21,12 +21,12 @@ public class FlyingDrone : MonoBehaviour, IDamageable
     }
 
     /// <summary>
-    /// Freezes the drone when the player dies; Update sets isActive again once the player is in
-    /// range, because player is still assigned.
+    /// Freezes the drone when the player dies; with player cleared, Update no longer wakes it.
     /// </summary>
     private void HandlePlayerDeath()
     {
         isActive = false;
+        player = null;
         if (rb != null)
         {
             rb.linearVelocity = Vector2.zero;

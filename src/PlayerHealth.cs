@@ -35,10 +35,6 @@ public class PlayerHealth : MonoBehaviour
         didPlayerDie = false;
         currentHealth = maxHealth;
 
-        // This static subscription is never removed; a destroyed player leaves a handler that runs
-        // on a dead object.
-        HealthItem.OnHealthCollect += Heal;
-
         if (playerSprite == null)
         {
             playerSprite = gameObject.GetComponent<SpriteRenderer>();
@@ -78,11 +74,13 @@ public class PlayerHealth : MonoBehaviour
     {
         // Subscribe to the event
         BossController.OnBossDied += HandleBossDied;
+        HealthItem.OnHealthCollect += Heal;
     }
 
     void OnDisable()
     {
         BossController.OnBossDied -= HandleBossDied;
+        HealthItem.OnHealthCollect -= Heal;
     }
 
     private void HandleBossDied()

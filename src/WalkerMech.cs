@@ -171,7 +171,7 @@ public class WalkerMech : MonoBehaviour, IDamageable
     private void HandlePlayerDeath()
     {
         isActive = false;
-        // isActive is set again by Update while the player remains in range.
+        player = null;
         if (rb != null) rb.linearVelocity = new Vector2(0, rb.linearVelocity.y);
         if (animator != null) animator.SetFloat("horizontalSpeed", 0f);
     }

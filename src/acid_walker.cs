@@ -161,10 +161,6 @@ public class acid_walker : MonoBehaviour, IDamageable
 
     private IEnumerator FlashWhite()
     {
-        // Reads the current color, so overlapping flashes can capture red or white as their
-        // original.
-        Color originalColor = spriteRenderer.color;
-        
         try 
         {
             spriteRenderer.color = new Color(1f, 0f, 0f, 1f); 
@@ -174,7 +170,7 @@ public class acid_walker : MonoBehaviour, IDamageable
         }
         finally
         {
-            spriteRenderer.color = originalColor;
+            spriteRenderer.color = oldColor;
         }
     }
 

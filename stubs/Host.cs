@@ -297,6 +297,8 @@ namespace UnityEngine
                     var newList = (IList)Activator.CreateInstance(list.GetType());
                     foreach (object item in list) newList.Add(RemapValue(item, map));
                     return newList;
+                case HashSet<string> set:
+                    return new HashSet<string>(set);
                 case IDictionary dictionary:
                     var newDictionary = (IDictionary)Activator.CreateInstance(dictionary.GetType());
                     foreach (DictionaryEntry e in dictionary) newDictionary[e.Key] = e.Value;

@@ -217,10 +217,17 @@ namespace UnityEngine
         {
             Vector3 pos = position;
             Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
-            if (worldPositionStays) { position = pos; rotation = rot; }
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                Vector3 s = newParent == null ? Vector3.one : newParent.lossyScale;
+                localScale = new Vector3(scale.x / s.x, scale.y / s.y, scale.z / s.z);
+            }
             if (newParent != null && newParent.gameObject.isPrefab) Host.MakePrefab(gameObject);
         }
 

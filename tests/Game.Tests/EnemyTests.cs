@@ -60,6 +60,8 @@ public class EnemyTests : SceneTest
     {
         acid_walker walker = Walker(30f);
         var rb = walker.GetComponent<Rigidbody2D>();
+        var sprite = walker.GetComponent<SpriteRenderer>();
+        sprite.color = Color.blue;
         walker.deathSound = sound;
         walker.deathExplosionPrefab = Host.Prefab("Explosion");
         Host.Run(0.1f);
@@ -69,9 +71,13 @@ public class EnemyTests : SceneTest
         Assert.Equal(-3f, rb.linearVelocity.x);
 
         walker.TakeDamage(1, player.transform);
-        Assert.Equal(Color.red, walker.GetComponent<SpriteRenderer>().color);
+        Assert.Equal(Color.red, sprite.color);
         Assert.InRange(rb.linearVelocity.x, -2.01f, -1.99f); // knocked back away from the source
-        walker.TakeDamage(4, player.transform);
+        Host.Run(0.05f);
+        walker.TakeDamage(1, player.transform); // a second hit while still red
+        Host.Run(0.3f);
+        Assert.Equal(Color.blue, sprite.color);
+        walker.TakeDamage(3, player.transform);
 
         Assert.False(walker.GetComponent<Collider2D>().enabled);
         Assert.False(rb.simulated);
@@ -139,6 +145,7 @@ public class EnemyTests : SceneTest
         Assert.Contains(sound, mech.GetComponent<AudioSource>().oneShots);
 
         health.TakeDamage(5);
+        Host.Run(1f); // the player lies within its 15 units
 
         Assert.Equal(0f, rb.linearVelocity.x);
     }
@@ -180,8 +187,6 @@ public class EnemyTests : SceneTest
         drone.transform.position = new Vector3(10f, 2f, 0f);
         Host.Run(0.5f);
         Assert.True(rb.linearVelocity.x < -1f);
-        health.TakeDamage(5); // the player dies: the drone freezes
-        Assert.Equal(Vector2.zero, rb.linearVelocity);
 
         drone.transform.position = new Vector3(-4.2f, 2f, 0f);
         Host.Run(2.05f);
@@ -197,7 +202,7 @@ public class EnemyTests : SceneTest
     }
 
     [Fact]
-    public void J24_FlyingDroneKeepsAboveThePlayerOrItsHeightOverAFloor()
+    public void J24_FlyingDroneKeepsAboveThePlayerOrItsHeightOverAFloorUntilThePlayerDies()
     {
         FlyingDrone low = Drone(-8f, -3f);
         FlyingDrone high = Drone(8f, 9f);
@@ -206,6 +211,11 @@ public class EnemyTests : SceneTest
 
         Assert.True(low.GetComponent<Rigidbody2D>().linearVelocity.y > 1f);
         Assert.True(high.GetComponent<Rigidbody2D>().linearVelocity.y < -1f); // toward 3 units over the ground
+
+        health.TakeDamage(5);
+        Host.Run(1f); // the player lies within their 25 units
+        Assert.Equal(Vector2.zero, low.GetComponent<Rigidbody2D>().linearVelocity);
+        Assert.Empty(low.GetComponent<AudioSource>().oneShots);
     }
 
     [Fact]
@@ -229,9 +239,12 @@ public class EnemyTests : SceneTest
         Host.Run(2.2f);
         Assert.Equal(5f, rb.linearVelocity.magnitude, 3);
 
+        player.transform.position = new Vector3(drone.transform.position.x + 10f, 0f, 0f); // within its 25 units
         health.TakeDamage(5);
+        Vector3 diedAt = drone.transform.position;
         Host.Run(1.5f);
         Assert.Equal(Vector2.zero, rb.linearVelocity);
+        Assert.Equal(diedAt, drone.transform.position);
     }
 
     [Fact]

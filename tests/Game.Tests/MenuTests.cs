@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using TMPro;
 using UnityEngine;
@@ -136,12 +137,20 @@ public class MenuTests : SceneTest
         SceneManager.Register("MainMenu", () => { });
         SceneManager.LoadScene("MainPhase");
         Host.RunFrame();
+        Object.FindFirstObjectByType<PlayerHealth>().TakeDamage(3);
         Time.timeScale = 0f;
 
         Object.FindFirstObjectByType<GameManager>().ResetGame();
         Host.RunFrame();
         Assert.Equal(2, builds);
         Assert.Equal(1f, Time.timeScale);
+        var changes = new List<(int, int)>();
+        System.Action<int, int> record = (health, max) => changes.Add((health, max));
+        PlayerHealth.OnHealthChanged += record;
+        Box("Heart", 0f, 1f, 1f, 1f, 0, true).AddComponent<HealthItem>();
+        Host.RunFrame();
+        PlayerHealth.OnHealthChanged -= record;
+        Assert.Equal(new[] { (5, 5) }, changes); // only the live player heals
         Object.FindFirstObjectByType<GameManager>().UnloadGameScene();
         Host.RunFrame();
 
@@ -154,6 +163,7 @@ public class MenuTests : SceneTest
     [InlineData(true)]
     public void J7_GameOverFadesInAfterTheDeathAnimation(bool bossDies)
     {
+        Ground();
         GameObject player = Player();
         GameManager manager = Manager(player);
         BossController boss = Boss(player.transform);
