@@ -199,11 +199,12 @@ namespace UnityEngine
             set
             {
                 if (parent == null) { localPosition = value; return; }
-                Vector3 local = Quaternion.Inverse(parent.rotation) * (value - parent.position);
-                Vector3 s = parent.lossyScale;
-                localPosition = new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
+                localPosition = Unscale(Quaternion.Inverse(parent.rotation) * (value - parent.position), parent.lossyScale);
             }
         }
+
+        // Undoes a parent's world scale, axis by axis.
+        static Vector3 Unscale(Vector3 v, Vector3 scale) => new Vector3(v.x / scale.x, v.y / scale.y, v.z / scale.z);
 
         public Quaternion rotation
         {
@@ -225,8 +226,7 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
-                Vector3 s = newParent == null ? Vector3.one : newParent.lossyScale;
-                localScale = new Vector3(scale.x / s.x, scale.y / s.y, scale.z / s.z);
+                localScale = newParent == null ? scale : Unscale(scale, newParent.lossyScale);
             }
             if (newParent != null && newParent.gameObject.isPrefab) Host.MakePrefab(gameObject);
         }
