@@ -54,6 +54,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
         spriteRenderer = GetComponent<SpriteRenderer>();
         animator = GetComponent<Animator>();
         audioSource = GetComponent<AudioSource>();
+        originalColor = spriteRenderer.color;
 
         currentHealth = maxHealth;
         // Zero gravity lets FixedUpdate drive both axes through velocity alone.
@@ -88,8 +89,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
         // Check if currently inactive and player entered activation range
         if (!isActive)
         {
-            // The wake distance is fixed at 25 here, and the activationRange field is not read.
-            if (Vector2.Distance(player.position, transform.position) < 25f)
+            if (Vector2.Distance(player.position, transform.position) < activationRange)
             {
                 isActive = true;
             }
@@ -231,9 +231,6 @@ public class FlyingDrone : MonoBehaviour, IDamageable
 
     private System.Collections.IEnumerator FlashWhite()
     {
-        // Capturing the colour here can record red from an overlapping flash, and that red is then
-        // restored in finally.
-        Color originalColor = spriteRenderer.color;
         try
         {
             spriteRenderer.color = new Color(1, 0, 0, 1);
@@ -304,6 +301,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
     private Vector2 targetPosition;
     private float randomTimeOffset;
     private float aiUpdateTimer;
+    private Color originalColor;
 
     [Header("Health & Stats")]
     public int maxHealth = 10;

@@ -46,6 +46,8 @@ public class GameManager : MonoBehaviour
 
     public void UnloadGameScene()
     {
+        // Quitting from pause must not leave the menu frozen.
+        Time.timeScale = 1f;
         SceneManager.LoadScene("MainMenu");
     }
 

@@ -56,8 +56,8 @@ public class MovingPlatform : MonoBehaviour
             if (IsAudioPlaying)
             {
                 smokeFX.Play();
-                StartCoroutine(FadeOutSound());
                 IsAudioPlaying = false;
+                StartCoroutine(FadeOutSound());
             }
         }
         else
@@ -122,13 +122,14 @@ public class MovingPlatform : MonoBehaviour
     {
         float startVolume = audioSource.volume;
         // Volume drops by startVolume/fadeDuration per second, reaching zero in about fadeDuration
-        // seconds, then is restored for the next trip.
-        while (audioSource.volume > 0)
+        // seconds, then is restored for the next trip; a trip that starts meanwhile ends the fade
+        // and keeps its sound.
+        while (audioSource.volume > 0 && !IsAudioPlaying)
         {
             audioSource.volume -= startVolume * Time.deltaTime / fadeDuration;
             yield return null;
         }
-        audioSource.Stop();
+        if (!IsAudioPlaying) audioSource.Stop();
         audioSource.volume = startVolume;
     }
 

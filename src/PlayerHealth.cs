@@ -85,7 +85,9 @@ public class PlayerHealth : MonoBehaviour
 
     private void HandleBossDied()
     {
-        // Permanent: nothing shown resets this after a boss dies.
+        // Permanent: a running hit flash is stopped so its end cannot reset this.
+        StopAllCoroutines();
+        playerSprite.color = Color.white;
         isInvincible = true;
     }
 
@@ -126,7 +128,7 @@ public class PlayerHealth : MonoBehaviour
             {
                 foreach (GameObject enemy in enemies)
                 {
-                    Collider2D otherCollider = enemy.GetComponent<Collider2D>();
+                    Collider2D otherCollider = enemy != null ? enemy.GetComponent<Collider2D>() : null;
                     if (otherCollider != null)
                     {
                         Physics2D.IgnoreCollision(playerMainCollider, otherCollider, true);
@@ -176,7 +178,7 @@ public class PlayerHealth : MonoBehaviour
             {
                 foreach (GameObject enemy in enemies)
                 {
-                    Collider2D enemyCollider = enemy.GetComponent<Collider2D>();
+                    Collider2D enemyCollider = enemy != null ? enemy.GetComponent<Collider2D>() : null;
                     if (enemyCollider != null)
                     {
                         Physics2D.IgnoreCollision(playerMainCollider, enemyCollider, true);
@@ -208,7 +210,6 @@ public class PlayerHealth : MonoBehaviour
         }
 
         playerSprite.color = Color.white;
-        // Also clears invincibility granted by HandleBossDied if a hit overlapped it.
         isInvincible = false;
     }
 }

@@ -123,7 +123,8 @@ public class PlayerMovement : MonoBehaviour
         // Skipping gravity and movement keeps the dash velocity set by DashCoroutine for its whole
         // duration.
         if (isDashing) { return; }
-        ProcessGravity();
+        // Locked controls keep the gravity that LockControls set.
+        if (!controlsLocked) { ProcessGravity(); }
         ProcessWallSlide();
 
         // --- Apply Movement (Only if Controls are NOT Locked) ---
@@ -216,8 +217,7 @@ public class PlayerMovement : MonoBehaviour
     public void LockControls()
     {
         controlsLocked = true;
-        // Freezes X so the hero-landing pose cannot slide; nothing here clears that constraint, so
-        // it stays after UnlockControls.
+        // Freezes X so the hero-landing pose cannot slide; UnlockControls clears it.
         rb.constraints = RigidbodyConstraints2D.FreezeRotation | RigidbodyConstraints2D.FreezePositionX;
 
         rb.gravityScale = 5f;
@@ -226,7 +226,7 @@ public class PlayerMovement : MonoBehaviour
     public void UnlockControls()
     {
         controlsLocked = false;
-
+        rb.constraints &= ~RigidbodyConstraints2D.FreezePositionX;
     }
     #region dropdowns
     public void DropDown(InputAction.CallbackContext context)

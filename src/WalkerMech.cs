@@ -198,7 +198,7 @@ public class WalkerMech : MonoBehaviour, IDamageable
         audioSource.PlayOneShot(cannonShot);
 
         // Calculate fire position at front
-        Vector3 fireStartPosition = transform.position + new Vector3(spriteRenderer.flipX ? -firePointOffset.x : firePointOffset.x, firePointOffset.y, 0f);
+        Vector3 fireStartPosition = transform.position + new Vector3(spriteRenderer.flipX ? firePointOffset.x : -firePointOffset.x, firePointOffset.y, 0f);
 
         GameObject bullet = Instantiate(normalProjectilePrefab, fireStartPosition, Quaternion.identity);
         Vector2 fireDirection = (player.position - fireStartPosition).normalized;
@@ -209,7 +209,7 @@ public class WalkerMech : MonoBehaviour, IDamageable
     private void FireMissile()
     {
         // Calculate fire position at front
-        Vector3 fireStartPosition = transform.position + new Vector3(spriteRenderer.flipX ? -missilePointOffset.x : missilePointOffset.x, missilePointOffset.y, 0f);
+        Vector3 fireStartPosition = transform.position + new Vector3(spriteRenderer.flipX ? missilePointOffset.x : -missilePointOffset.x, missilePointOffset.y, 0f);
 
         GameObject missile = Instantiate(missilePrefab, fireStartPosition, Quaternion.identity);
 

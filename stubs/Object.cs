@@ -45,6 +45,11 @@ namespace UnityEngine
 
     public enum FindObjectsSortMode { None, InstanceID }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string name) : base($"The GameObject '{name}' has been destroyed.") { }
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -95,7 +100,8 @@ namespace UnityEngine
         }
 
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-        public T GetComponent<T>() => (T)(object)components.FirstOrDefault(c => c is T);
+        // A destroyed GameObject throws when asked for a component, as in Unity.
+        public T GetComponent<T>() => destroyed ? throw new MissingReferenceException(name) : (T)(object)components.FirstOrDefault(c => c is T);
 
         public T GetComponentInChildren<T>()
         {

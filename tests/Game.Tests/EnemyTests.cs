@@ -156,13 +156,17 @@ public class EnemyTests : SceneTest
         Random.InitState(3);
         WalkerMech mech = Mech(10f);
         mech.fireCooldown = 0.2f;
+        mech.normalProjectilePrefab.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX;
+        mech.missilePrefab.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX;
         Host.Run(0.5f);
 
         Rigidbody2D shell = Objects<Rigidbody2D>().First(rb => rb.name == "Shell(Clone)");
         Assert.Equal(10f, shell.linearVelocity.magnitude, 3);
         Assert.True(shell.linearVelocity.x < 0f);
+        Assert.Equal(8.8f, shell.transform.position.x, 3); // from the front facing the player
         Assert.Contains(sound, mech.GetComponent<AudioSource>().oneShots);
         EnemyMissile missile = Objects<EnemyMissile>().First();
+        Assert.Equal(8.8f, missile.transform.position.x, 3);
         Host.Run(0.2f);
         Assert.True(missile.transform.up.x < -0.5f); // turned toward the player
     }

@@ -151,10 +151,13 @@ public class MenuTests : SceneTest
         Host.RunFrame();
         PlayerHealth.OnHealthChanged -= record;
         Assert.Equal(new[] { (5, 5) }, changes); // only the live player heals
-        Object.FindFirstObjectByType<GameManager>().UnloadGameScene();
+        Input.PressKey(KeyCode.Escape);
+        Host.RunFrame();
+        Object.FindFirstObjectByType<GameManager>().UnloadGameScene(); // from the pause screen
         Host.RunFrame();
 
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(1f, Time.timeScale);
         Assert.Null(Object.FindFirstObjectByType<GameManager>());
     }
 

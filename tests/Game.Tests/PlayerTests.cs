@@ -56,6 +56,10 @@ public class PlayerTests : SceneTest
         movement.Jump(Performed());
 
         Assert.Equal(0f, movement.rb.linearVelocity.y);
+        movement.UnlockControls();
+        movement.Move(Performed(1f));
+        Host.Run(0.1f);
+        Assert.True(movement.transform.position.x > 0.5f); // the lock's freeze went with it
     }
 
     [Fact]
@@ -259,9 +263,12 @@ public class PlayerTests : SceneTest
         finally { PlayerHealth.OnHealthChanged -= listener; }
     }
 
-    [Fact]
-    public void J16_DeathFiresOnceLocksControlsAndIgnoresEnemies()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void J16_DeathFiresOnceLocksControlsAndIgnoresEnemies(bool withKnockback)
     {
+        var killed = new GameObject("Killed") { tag = "Enemy" }; // destroyed before the player dies
         GameObject enemy = Box("Enemy", 10f, 1f); // an Enemy-tagged body that takes whoever touches it along
         enemy.tag = "Enemy";
         enemy.AddComponent<SpriteRenderer>();
@@ -269,12 +276,15 @@ public class PlayerTests : SceneTest
         platform.startPoint = platform.endPoint = enemy.transform;
         GameObject player = StandingPlayer(out PlayerMovement movement);
         var health = player.GetComponent<PlayerHealth>();
+        Object.Destroy(killed);
+        Host.RunFrame();
         int deaths = 0;
         System.Action died = () => deaths++;
         PlayerHealth.OnPlayerDied += died;
         try
         {
-            health.TakeDamage(9);
+            if (withKnockback) health.TakeDamage(9, enemy.transform);
+            else health.TakeDamage(9);
             health.TakeDamage(9);
         }
         finally { PlayerHealth.OnPlayerDied -= died; }
@@ -295,11 +305,13 @@ public class PlayerTests : SceneTest
         GameObject player = StandingPlayer(out PlayerMovement movement);
         BossController boss = Boss(player.transform);
         Host.RunFrame();
+        player.GetComponent<PlayerHealth>().TakeDamage(1); // still flashing when the boss dies
 
         boss.TakeDamage(boss.maxHealth, boss.transform);
+        Host.Run(1.3f);
         player.GetComponent<PlayerHealth>().TakeDamage(1);
 
-        Assert.Equal(5, player.GetComponent<PlayerHealth>().currentHealth);
+        Assert.Equal(4, player.GetComponent<PlayerHealth>().currentHealth);
     }
 
     static HealthBarUI HealthBar()
