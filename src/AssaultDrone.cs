@@ -247,7 +247,7 @@ public class AssaultDrone : MonoBehaviour, IDamageable
     {
         try
         {
-            spriteRenderer.color = new Color(1f, 0f, 0f, 1f);
+            spriteRenderer.color = Color.red;
             yield return new WaitForSeconds(0.1f);
             spriteRenderer.color = Color.white;
             yield return new WaitForSeconds(0.1f);

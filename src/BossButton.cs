@@ -42,7 +42,7 @@ public class BossButton : MonoBehaviour
                 bossToActivate.SetActive(true);
                 audioSource.PlayOneShot(interactSound);
                 // Turns the switch green to show it has been used.
-                spriteRenderer.color = new Color(0,1 ,0 , 1);
+                spriteRenderer.color = Color.green;
                 
             }
             hasBeenTriggered = true;

@@ -417,7 +417,7 @@ public class BossController : MonoBehaviour, IDamageable
         try
         {
             // Switch to red
-            spriteRenderer.color = new Color(1f, 0f, 0f, 1f);
+            spriteRenderer.color = Color.red;
             yield return new WaitForSeconds(.1f); // Wait a short moment
 
             // Then flash to white

@@ -38,7 +38,7 @@ public class DoorOpener : MonoBehaviour
             }
             else { Debug.LogWarning("No doors are assigned to this DoorOpener trigger.", gameObject); }
             // The switch turns green only when the sound also plays.
-            if (audioSource != null && interactSound != null) { audioSource.PlayOneShot(interactSound); spriteRenderer.color =  new Color(0, 1, 0, 1);}
+            if (audioSource != null && interactSound != null) { audioSource.PlayOneShot(interactSound); spriteRenderer.color =  Color.green;}
             // Disabling the component does not unsubscribe input callbacks; hasBeenTriggered is
             // what blocks repeats.
             this.enabled = false; // Disable this script after it's used

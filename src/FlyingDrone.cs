@@ -233,7 +233,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
     {
         try
         {
-            spriteRenderer.color = new Color(1, 0, 0, 1);
+            spriteRenderer.color = Color.red;
             yield return new WaitForSeconds(0.1f);
             spriteRenderer.color = Color.white;
             yield return new WaitForSeconds(0.1f);

@@ -193,7 +193,7 @@ public class PlayerHealth : MonoBehaviour
     {
         isInvincible = true;
 
-        playerSprite.color = new Color(1f, 0f, 0f, 1f);
+        playerSprite.color = Color.red;
         yield return new WaitForSeconds(0.2f);
 
         float invincibilityDuration = 0.9f;

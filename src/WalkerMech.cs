@@ -243,7 +243,7 @@ public class WalkerMech : MonoBehaviour, IDamageable
     {
         try
         {
-            spriteRenderer.color = new Color(1, 0, 0, 1);
+            spriteRenderer.color = Color.red;
             yield return new WaitForSeconds(0.1f);
             spriteRenderer.color = Color.white;
             yield return new WaitForSeconds(0.1f);

@@ -124,6 +124,7 @@ namespace UnityEngine
 
         public static Color red => new Color(1f, 0f, 0f);
         public static Color white => new Color(1f, 1f, 1f);
+        public static Color green => new Color(0f, 1f, 0f);
         public static Color blue => new Color(0f, 0f, 1f);
         public static Color yellow => new Color(1f, 0.92f, 0.016f);
 
