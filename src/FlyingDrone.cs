@@ -131,7 +131,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
         {
             // Attacks happen only in this band, between retreatDistance and stoppingDistance;
             // attackRange above stoppingDistance has no further effect.
-            flightTargetPosition = (Vector2)transform.position; // Hover at current position while shooting
+            flightTargetPosition = transform.position; // Hover at current position while shooting
 
             animator.SetBool("isMoving", false);
             if (distanceToPlayer <= attackRange && fireCooldownTimer <= 0)
@@ -152,7 +152,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
         else
         {
             // Drone is above player, hold a fixed height above the floor if one is below
-            RaycastHit2D floorHit = Physics2D.Raycast(transform.position, Vector2.down, floorRaycastDistance, (int)floorLayer);
+            RaycastHit2D floorHit = Physics2D.Raycast(transform.position, Vector2.down, floorRaycastDistance, floorLayer);
             // With a floor below, the floor height overrides the minimum height above the player,
             // so the drone can sit lower than minHeightAbovePlayer relative to the player.
             if (floorHit.collider != null)

@@ -234,7 +234,7 @@ public class PlayerMovement : MonoBehaviour
         if (context.performed && isGrounded && !isDropping)
         {
             Collider2D col = Physics2D.OverlapBox(
-              (Vector2)groundCheckPos.position,
+              groundCheckPos.position,
               groundCheckSize,
               0,
               groundLayer
@@ -384,7 +384,7 @@ public class PlayerMovement : MonoBehaviour
     {
         bool wasGrounded = isGrounded;
         Collider2D col = Physics2D.OverlapBox(
-          (Vector2)groundCheckPos.position,
+          groundCheckPos.position,
           groundCheckSize,
           0,
           groundLayer
@@ -414,7 +414,7 @@ public class PlayerMovement : MonoBehaviour
     private bool WallCheck()
     {
         return Physics2D.OverlapBox(
-            (Vector2)wallCheckPos.position,
+            wallCheckPos.position,
             wallCheckSize,
             0,
             wallLayer
@@ -444,7 +444,7 @@ public class PlayerMovement : MonoBehaviour
         {
             Gizmos.DrawCube(
               groundCheckPos.position,
-              (Vector3)groundCheckSize
+              groundCheckSize
             );
         }
         Gizmos.color = Color.blue;
@@ -452,7 +452,7 @@ public class PlayerMovement : MonoBehaviour
         {
             Gizmos.DrawCube(
             wallCheckPos.position,
-              (Vector3)wallCheckSize
+              wallCheckSize
             );
         }
     }
