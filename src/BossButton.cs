@@ -24,7 +24,6 @@ public class BossButton : MonoBehaviour
     {
         spriteRenderer = GetComponent<SpriteRenderer>();
         audioSource = GetComponent<AudioSource>();
-        Collider2D col = GetComponent<Collider2D>();
 
     }
 

@@ -40,7 +40,6 @@ public class EnemyMissile : MonoBehaviour
         audioSource.PlayOneShot(missileShot);
         rb = GetComponent<Rigidbody2D>();
         Destroy(gameObject, lifeTime);
-        audioSource = GetComponent<AudioSource>();
     }
 
     /// <summary>
