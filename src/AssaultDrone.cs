@@ -34,9 +34,9 @@ public class AssaultDrone : MonoBehaviour, IDamageable
     public float dampingSpeed = 5f;
 
     [Header("Charge Attack")]
-    public float chargeDelay = 0.75f; // Reduced: Warning time
-    public float chargeSpeed = 18f;    // Increased: Dash force
-    public float postChargeCooldown = 2f; // Reduced: Time before next state
+    public float chargeDelay = 0.75f; // Warning time
+    public float chargeSpeed = 18f;    // Dash force
+    public float postChargeCooldown = 2f; // Time before next state
     public float dashAimHeightOffset = 2f; // Tweak this to make the aim higher
     public float deathAnimationDuration = 1.5f;
 
@@ -146,7 +146,6 @@ public class AssaultDrone : MonoBehaviour, IDamageable
         }
         else if (newState == State.Dashing)
         {
-            // --- TWEAKED AIMING ---
             // We add an offset to the player's Y position to aim for the "head/torso"
             Vector3 targetPosition = player.position + (Vector3.up * dashAimHeightOffset);
             // Direction is fixed once at dash start; the player can side-step the dash.
@@ -167,7 +166,7 @@ public class AssaultDrone : MonoBehaviour, IDamageable
     }
 
     // --- Communication ---
-    // The critical part: Passing knockbackSource: this.transform to the player
+    // Passes this transform to the player as the knockback source
     void OnCollisionEnter2D(Collision2D collision)
     {
         // Only a dash collision gets past this check, so only the Dashing branch below is

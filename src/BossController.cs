@@ -452,7 +452,7 @@ public class BossController : MonoBehaviour, IDamageable
             rb.simulated = false; // Stop physics movement
         }
 
-        // Start the new final death sequence
+        // Start the final death sequence
         StartCoroutine(DeathSequenceRoutine());
     }
 

@@ -12,7 +12,7 @@ public class DoorOpener : MonoBehaviour
     private AudioSource audioSource;
     private bool playerIsNear = false;
     private bool hasBeenTriggered = false;
-    private SpriteRenderer spriteRenderer; // Add a reference for the SpriteRenderer
+    private SpriteRenderer spriteRenderer;
 
     void Awake()
     {

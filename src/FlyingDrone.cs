@@ -294,7 +294,7 @@ public class FlyingDrone : MonoBehaviour, IDamageable
     public AudioClip deathSound;
     public GameObject deathExplosionPrefab;
 
-    public LayerMask floorLayer; // Added for raycast
+    public LayerMask floorLayer; // Checked by the floor raycast
 
     private bool isActive;
     private bool isDying;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Add this attribute to automatically require the component.
+// Unity adds these components automatically if they are missing.
 [RequireComponent(typeof(AudioSource), typeof(Rigidbody2D), typeof(PlayerMovement))]
 public class PlayerShooting : MonoBehaviour
 {
@@ -26,8 +26,8 @@ public class PlayerShooting : MonoBehaviour
     private PlayerMovement playerMovement;
     private void Start()
     {
-        // No need for null checks now! If the component is missing,
-        // Unity will automatically add it for us.
+        // No null checks are needed: RequireComponent makes Unity add
+        // any missing component.
         audioSource = GetComponent<AudioSource>();
         playerRb = GetComponent<Rigidbody2D>();
         playerMovement = GetComponent<PlayerMovement>();
