@@ -40,7 +40,7 @@ public class GameManager : MonoBehaviour
         // Check for escape key press to pause the game
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            ShowPauseScreen();
+            TogglePauseScreen();
         }
     }
 
@@ -72,7 +72,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Escape toggles: the first press pauses, the next resumes.
     /// </summary>
-    private void ShowPauseScreen()
+    private void TogglePauseScreen()
     {
         if (!isPaused)
         {

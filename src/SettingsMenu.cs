@@ -78,9 +78,9 @@ public class SettingsMenu : MonoBehaviour
     /// <summary>
     /// Passing true disables the dropdown, for example while vsync is on.
     /// </summary>
-    public void DisableFramerateDropdown(bool isEnabled)
+    public void DisableFramerateDropdown(bool isDisabled)
     {
-        if (isEnabled) FramerateDropdown.interactable = false;
+        if (isDisabled) FramerateDropdown.interactable = false;
         else FramerateDropdown.interactable = true;
     }
 
